@@ -76,9 +76,9 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
             try
             {
                 log!.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 开始处理资源文件");
-                // The folder is joined with a backslash, and the same applies to the output file
-                // names below.
-                var saveFilePath = objPath + "\\TorlerelResxMapGenerator";
+                // Path.Combine joins the folder with the platform's separator, and the same applies
+                // to the output file names below.
+                var saveFilePath = Path.Combine(objPath, "TorlerelResxMapGenerator");
                 log.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 检查输出目录:" + saveFilePath);
                 if (!Directory.Exists(saveFilePath))
                     Directory.CreateDirectory(saveFilePath);
@@ -173,7 +173,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                         restValue = ConvertImageToBase64(filePath);
                     }
                     else
-                        restValue = restValue.Replace("\r\n", "").Replace(" ", "");
+                        restValue = restValue.Replace("\r\n", "").Replace("\n", "").Replace(" ", "");
                     // A failure here only skips this resource with a warning. result grows only
                     // after the line has been appended.
                     try
@@ -445,7 +445,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
             // by that same name, so the replacements must use the same string.
             ResxMapText = ResxMapText.Replace("{ReplaceNamespace}", projectName);
             ResxMapText = ResxMapText.Replace("{ReplaceMapDictionary}", dicString);
-            File.WriteAllText(saveFilePath + "\\" + projectName + ".ResxMap.cs", ResxMapText, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(saveFilePath, projectName + ".ResxMap.cs"), ResxMapText, Encoding.UTF8);
 
             // This class sits in System.ComponentModel, so code in the project that names
             // ComponentResourceManager without qualification binds to it. GetObject checks the
@@ -607,9 +607,9 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                 """;
 
             // The output files are overwritten on every run, so edits made to them do not last.
-            File.WriteAllText(saveFilePath + "\\ComponentResourceManager.cs", ComponentResourceManagerText, Encoding.UTF8);
-            File.WriteAllText(saveFilePath + "\\ResourceManager.cs", ResourceManagerText, Encoding.UTF8);
-            File.WriteAllText(saveFilePath + "\\MyResourceManager.cs", MyResourceManagerText, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(saveFilePath, "ComponentResourceManager.cs"), ComponentResourceManagerText, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(saveFilePath, "ResourceManager.cs"), ResourceManagerText, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(saveFilePath, "MyResourceManager.cs"), MyResourceManagerText, Encoding.UTF8);
         }
 
     }

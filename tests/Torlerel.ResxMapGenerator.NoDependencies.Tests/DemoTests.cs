@@ -1,0 +1,52 @@
+using System.Diagnostics;
+using System.Text;
+using Xunit;
+
+namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
+{
+    /// <summary>
+    /// Packs the task, builds examples/Demo against the package and runs it, as the README's start command does.
+    /// </summary>
+    public class DemoTests
+    {
+        [Fact]
+        public void DemoGetsItsImagesFromTheGeneratedTableAndItsStringsFromTheBaseClass()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "src", "Torlerel.ResxMapGenerator.NoDependencies.csproj")))
+                root = Path.GetDirectoryName(root)!;
+            Run(root, "dotnet", "pack src -o artifacts");
+            var restored = Path.Combine(root, "artifacts", "packages", "torlerel.resxmapgenerator.nodependencies");
+            if (Directory.Exists(restored))
+                Directory.Delete(restored, true);
+            Run(root, "dotnet", "build examples/Demo -nodeReuse:false");
+
+            var output = Run(root, "xvfb-run", "-a mono examples/Demo/bin/Debug/net48/Demo.exe");
+
+            Assert.Equal(new[]
+            {
+                "MainForm pictureBox1.Image: 3x2, pixel (0,0) #FFFF0000",
+                "MainForm $this.Text: Demo form",
+                "Resources Logo: 4x3, pixel (0,0) #FF0000FF",
+                "Resources Greeting: Hello from Resources.resx",
+            }, output.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            // Mono's own managers would hand out the same images, so the table's keys must be compiled in.
+            var exe = File.ReadAllBytes(Path.Combine(root, "examples", "Demo", "bin", "Debug", "net48", "Demo.exe"));
+            Assert.True(exe.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Forms.MainForm.pictureBox1.Image")) >= 0);
+            Assert.True(exe.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Properties.Resources.Logo")) >= 0);
+        }
+
+        private static string Run(string directory, string fileName, string arguments)
+        {
+            using var process = Process.Start(new ProcessStartInfo(fileName, arguments)
+            {
+                WorkingDirectory = directory,
+                RedirectStandardOutput = true,
+            })!;
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, fileName + " " + arguments + " failed:\n" + output);
+            return output;
+        }
+    }
+}
