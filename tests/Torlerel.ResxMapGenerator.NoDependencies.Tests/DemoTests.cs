@@ -20,8 +20,9 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
             if (Directory.Exists(restored))
                 Directory.Delete(restored, true);
             Run(root, "dotnet", "build examples/Demo -nodeReuse:false");
+            var exe = Path.Combine("examples", "Demo", "bin", "Debug", "net48", "Demo.exe");
 
-            var output = Run(root, "xvfb-run", "-a mono examples/Demo/bin/Debug/net48/Demo.exe");
+            var output = Run(root, "xvfb-run", "-a mono " + exe);
 
             Assert.Equal(new[]
             {
@@ -31,9 +32,9 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
                 "Resources Greeting: Hello from Resources.resx",
             }, output.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
             // Mono's own managers would hand out the same images, so the table's keys must be compiled in.
-            var exe = File.ReadAllBytes(Path.Combine(root, "examples", "Demo", "bin", "Debug", "net48", "Demo.exe"));
-            Assert.True(exe.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Forms.MainForm.pictureBox1.Image")) >= 0);
-            Assert.True(exe.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Properties.Resources.Logo")) >= 0);
+            var assembly = File.ReadAllBytes(Path.Combine(root, exe));
+            Assert.True(assembly.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Forms.MainForm.pictureBox1.Image")) >= 0);
+            Assert.True(assembly.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Properties.Resources.Logo")) >= 0);
         }
 
         private static string Run(string directory, string fileName, string arguments)

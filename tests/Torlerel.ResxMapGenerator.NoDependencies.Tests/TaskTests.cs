@@ -1,7 +1,6 @@
 using Microsoft.Build.Framework;
 using System.Collections;
 using System.Text.RegularExpressions;
-using Torlerel.ResxMapGenerator.NoDependencies;
 using Xunit;
 
 namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
