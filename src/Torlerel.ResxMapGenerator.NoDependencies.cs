@@ -42,9 +42,9 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
             try
             {
                 Log.LogMessage(MessageImportance.High, "----------------[Torlerel.ResxMapGenerator] 开始执行任务----------------");
-                // Spaces become underscores because the project name is used as a C# namespace in
-                // the generated files.
-                ResxMapProcessor.ProcessResourcesFiles(Log!, ProjectDirectory!, ProjectObjDirectory!, ProjectName!.Replace(" ", "_")!);
+                // Characters a C# namespace can't hold become underscores, as in the table's keys,
+                // because the project name is used as a C# namespace in the generated files.
+                ResxMapProcessor.ProcessResourcesFiles(Log!, ProjectDirectory!, ProjectObjDirectory!, ResxMapProcessor.CleanNamespacePart(ProjectName!));
                 Log.LogMessage(MessageImportance.High, "----------------[Torlerel.ResxMapGenerator] 任务完成------------------");
                 return true;
             }
@@ -158,26 +158,24 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                     if (dataNode is null || string.IsNullOrEmpty(dataNode.InnerText))
                         continue;
                     var restValue = dataNode.InnerText;
-                    if (resxMimeType.ToLower().Contains("system.resources.resxfileref"))
-                    {
-                        // A file reference value has the form "relativePath;typeName[;encoding]",
-                        // for example "../../Resources/Copy_6316.bmp;System.Drawing.Bitmap,
-                        // System.Drawing". Only references whose type names a Bitmap are kept.
-                        var resxRs = dataNode.InnerText.Split(';');
-                        if (resxRs.Length < 2 || !resxRs[1].ToLower().Contains("system.drawing.bitmap"))
-                            continue;
-                        string filePath = GetResxRefFilePath(projectDirectory, resxFile, resxRs[0]);
-                        // This call is outside the inner try, so a read failure leaves the loop
-                        // for the catch below, and the remaining entries of this .resx are
-                        // skipped.
-                        restValue = ConvertImageToBase64(filePath);
-                    }
-                    else
-                        restValue = restValue.Replace("\r\n", "").Replace("\n", "").Replace(" ", "");
                     // A failure here only skips this resource with a warning. result grows only
                     // after the line has been appended.
                     try
                     {
+                        if (resxMimeType.ToLower().Contains("system.resources.resxfileref"))
+                        {
+                            // A file reference value has the form "relativePath;typeName[;encoding]",
+                            // for example "../../Resources/Copy_6316.bmp;System.Drawing.Bitmap,
+                            // System.Drawing". Only references whose type names a Bitmap are kept.
+                            var resxRs = dataNode.InnerText.Split(';');
+                            if (resxRs.Length < 2 || !resxRs[1].ToLower().Contains("system.drawing.bitmap"))
+                                continue;
+                            string filePath = GetResxRefFilePath(projectDirectory, resxFile, resxRs[0]);
+                            // A read failure skips only this resource, with the warning below.
+                            restValue = ConvertImageToBase64(filePath);
+                        }
+                        else
+                            restValue = restValue.Replace("\r\n", "").Replace("\n", "").Replace(" ", "");
                         //存储PNG
                         string outputFileName = $"{resourceNamespace}.{resxName}.png";
                         // The key is "{namespace}.{name}", the same "{BaseName}.{name}" string the
@@ -224,7 +222,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
             mimeType = mimeType.ToLowerInvariant();
             //Embedded image
             if (mimeType.Contains("bitmap") ||
-                mimeType.Contains("image") ||
+                mimeType.Contains("system.drawing.image,") ||
                 mimeType.Contains("gdiplus") ||
                 //Referenced image
                 mimeType.Contains("system.resources.resxfileref")
@@ -352,7 +350,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
         /// </summary>
         /// <param name="part"></param>
         /// <returns></returns>
-        private static string CleanNamespacePart(string part)
+        internal static string CleanNamespacePart(string part)
         {
             // Every character other than letters, digits, '_' and '.' becomes '_', for example "My
             // Form" becomes "My_Form". Dots survive, so a dotted file name adds more namespace
@@ -493,7 +491,8 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                             if ({ReplaceNamespace}.ResxMap.IsBitmap($"{this.BaseName}.{name}"))
                             {
                                 var buffer = {ReplaceNamespace}.ResxMap.GetBitmapBuffer($"{this.BaseName}.{name}");
-                                using MemoryStream ms = new(buffer);
+                                // GDI+ reads the stream for as long as the Bitmap lives, so it stays open.
+                                MemoryStream ms = new(buffer);
                                 return new System.Drawing.Bitmap(ms);
                             }
                             else
@@ -556,7 +555,8 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                             if ({ReplaceNamespace}.ResxMap.IsBitmap($"{this.BaseName}.{name}"))
                             {
                                 var buffer = {ReplaceNamespace}.ResxMap.GetBitmapBuffer($"{this.BaseName}.{name}");
-                                using MemoryStream ms = new(buffer);
+                                // GDI+ reads the stream for as long as the Bitmap lives, so it stays open.
+                                MemoryStream ms = new(buffer);
                                 return new System.Drawing.Bitmap(ms);
                             }
                             else

@@ -28,7 +28,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
             WriteResx("Root.resx", Data("logo", Bitmap, "AAEC", Base64Mime));
             WriteResx(Path.Combine("Forms", "Dialog", "FileManager.resx"), Data("pictureBox1.Image", Bitmap, "AwQF", Base64Mime));
 
-            Assert.True(Run("My Project"));
+            Assert.True(Run("My-Project"));
 
             var output = Path.Combine(projectDirectory, "obj", "TorlerelResxMapGenerator");
             Assert.Equal(new[] { "ComponentResourceManager.cs", "MyResourceManager.cs", "My_Project.ResxMap.cs", "ResourceManager.cs" },
@@ -52,6 +52,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
                 Data("referenced", FileRef, @"..\Resources\x.bmp;" + Bitmap),
                 Data("text", null, "hello"),
                 Data("icon", "System.Drawing.Icon, System.Drawing", "AAEC", Base64Mime),
+                Data("layout", "System.Windows.Forms.ImageLayout, System.Windows.Forms", "Stretch"),
                 Data("note", FileRef, @"..\Resources\note.txt;System.String, mscorlib"),
                 Data("empty", Bitmap, "", Base64Mime));
 
@@ -63,15 +64,16 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
         }
 
         [Fact]
-        public void MissingReferencedFileLogsAnErrorAndDropsTheRestOfThatResx()
+        public void MissingReferencedFileLogsAWarningAndSkipsOnlyThatResource()
         {
             WriteResx("A.resx", Data("missing", FileRef, "gone.bmp;" + Bitmap), Data("after", Bitmap, "AAEC", Base64Mime));
             WriteResx("B.resx", Data("other", Bitmap, "AwQF", Base64Mime));
 
-            Run("Demo");
+            Assert.True(Run("Demo"));
 
-            Assert.Contains(engine.Errors, e => e.Contains("A.resx"));
-            Assert.Equal(new Dictionary<string, string> { ["Demo.B.other"] = "AwQF" }, ReadTable("Demo"));
+            Assert.Contains(engine.Warnings, e => e.Contains("'missing'"));
+            Assert.Empty(engine.Errors);
+            Assert.Equal(new Dictionary<string, string> { ["Demo.A.after"] = "AAEC", ["Demo.B.other"] = "AwQF" }, ReadTable("Demo"));
         }
 
         [Fact]
@@ -111,6 +113,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
         private sealed class Engine : IBuildEngine
         {
             public List<string> Errors { get; } = new();
+            public List<string> Warnings { get; } = new();
             public bool ContinueOnError => false;
             public int LineNumberOfTaskNode => 0;
             public int ColumnNumberOfTaskNode => 0;
@@ -119,7 +122,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
             public void LogCustomEvent(CustomBuildEventArgs e) { }
             public void LogErrorEvent(BuildErrorEventArgs e) => Errors.Add(e.Message ?? "");
             public void LogMessageEvent(BuildMessageEventArgs e) { }
-            public void LogWarningEvent(BuildWarningEventArgs e) { }
+            public void LogWarningEvent(BuildWarningEventArgs e) => Warnings.Add(e.Message ?? "");
         }
     }
 }
