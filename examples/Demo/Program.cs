@@ -19,8 +19,12 @@ namespace Demo
                 Print("MainForm pictureBox1.Image", form.pictureBox1.Image);
                 Console.WriteLine("MainForm $this.Text: " + form.Text);
             }
+            // The generated managers look a name up in the table as "{BaseName}.{name}".
+            var formResources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
+            Console.WriteLine("Table has MainForm pictureBox1.Image: " + ResxMap.IsBitmap(formResources.BaseName + ".pictureBox1.Image"));
             var resources = new System.Resources.ResourceManager("Demo.Properties.Resources", typeof(Program).Assembly);
             Print("Resources Logo", (Image)resources.GetObject("Logo", CultureInfo.CurrentUICulture));
+            Console.WriteLine("Table has Resources Logo: " + ResxMap.IsBitmap(resources.BaseName + ".Logo"));
             Console.WriteLine("Resources Greeting: " + resources.GetObject("Greeting", CultureInfo.CurrentUICulture));
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for TorlerelSystem, the using project's own library that the generated managers derive
-// from and that can't be had here. Its classes only hand on to the framework's managers, so the
-// framework's own lookup does the fallback for names that are not in the generated table.
+// from and that can't be had here. Its classes hand on to the framework's managers, so the
+// framework's own lookup does the fallback for names that are not in the generated table. A manager
+// made from a type gives that type's full name as BaseName, as the generated table's keys are made;
+// the framework's gives the type's name alone.
 using System;
 using System.Reflection;
 
@@ -20,7 +22,17 @@ namespace TorlerelSystem.ComponentModel
         /// ComponentResourceManager
         /// </summary>
         /// <param name="t">t</param>
-        public ComponentResourceManager(Type t) : base(t) { }
+        public ComponentResourceManager(Type t) : base(t) { resourceSource = t; }
+
+        /// <summary>
+        /// The type the manager was made from, if any
+        /// </summary>
+        private readonly Type resourceSource;
+
+        /// <summary>
+        /// BaseName
+        /// </summary>
+        public override string BaseName => resourceSource?.FullName ?? base.BaseName;
     }
 }
 
@@ -35,7 +47,7 @@ namespace TorlerelSystem.Resources
         /// ResourceManager
         /// </summary>
         /// <param name="resourceSource">resourceSource</param>
-        public ResourceManager(Type resourceSource) : base(resourceSource) { }
+        public ResourceManager(Type resourceSource) : base(resourceSource) { this.resourceSource = resourceSource; }
 
         /// <summary>
         /// ResourceManager
@@ -51,6 +63,16 @@ namespace TorlerelSystem.Resources
         /// <param name="assembly">assembly</param>
         /// <param name="usingResourceSet">usingResourceSet</param>
         public ResourceManager(string baseName, Assembly assembly, Type usingResourceSet) : base(baseName, assembly, usingResourceSet) { }
+
+        /// <summary>
+        /// The type the manager was made from, if any
+        /// </summary>
+        private readonly Type resourceSource;
+
+        /// <summary>
+        /// BaseName
+        /// </summary>
+        public override string BaseName => resourceSource?.FullName ?? base.BaseName;
     }
 }
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Text;
 using Xunit;
 
 namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
@@ -28,13 +27,11 @@ namespace Torlerel.ResxMapGenerator.NoDependencies.Tests
             {
                 "MainForm pictureBox1.Image: 3x2, pixel (0,0) #FFFF0000",
                 "MainForm $this.Text: Demo form",
+                "Table has MainForm pictureBox1.Image: True",
                 "Resources Logo: 4x3, pixel (0,0) #FF0000FF",
+                "Table has Resources Logo: True",
                 "Resources Greeting: Hello from Resources.resx",
             }, output.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
-            // Mono's own managers would hand out the same images, so the table's keys must be compiled in.
-            var assembly = File.ReadAllBytes(Path.Combine(root, exe));
-            Assert.True(assembly.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Forms.MainForm.pictureBox1.Image")) >= 0);
-            Assert.True(assembly.AsSpan().IndexOf(Encoding.Unicode.GetBytes("Demo.Properties.Resources.Logo")) >= 0);
         }
 
         private static string Run(string directory, string fileName, string arguments)
