@@ -146,36 +146,36 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                     var resxName = data.Attributes?["name"]?.Value;
                     if (string.IsNullOrEmpty(resxName))
                         continue;
-                    var resxMimeType = data.Attributes?["type"]?.Value;
-                    if (string.IsNullOrEmpty(resxMimeType))
+                    var resxType = data.Attributes?["type"]?.Value;
+                    if (string.IsNullOrEmpty(resxType))
                         continue;
                     // The "type" attribute holds an assembly-qualified type name, not a MIME type.
-                    // A case-insensitive substring test accepts every variant listed in the
-                    // summary above.
-                    if (!IsImageMimeType(resxMimeType))
+                    // A case-insensitive substring test accepts every variant listed in
+                    // IsImageType's summary.
+                    if (!IsImageType(resxType))
                         continue;
                     var dataNode = data.SelectSingleNode("value");
                     if (dataNode is null || string.IsNullOrEmpty(dataNode.InnerText))
                         continue;
-                    var restValue = dataNode.InnerText;
+                    var resxValue = dataNode.InnerText;
                     // A failure here only skips this resource with a warning. result grows only
                     // after the line has been appended.
                     try
                     {
-                        if (resxMimeType.ToLower().Contains("system.resources.resxfileref"))
+                        if (resxType.ToLower().Contains("system.resources.resxfileref"))
                         {
                             // A file reference value has the form "relativePath;typeName[;encoding]",
                             // for example "../../Resources/Copy_6316.bmp;System.Drawing.Bitmap,
                             // System.Drawing". Only references whose type names a Bitmap are kept.
-                            var resxRs = dataNode.InnerText.Split(';');
-                            if (resxRs.Length < 2 || !resxRs[1].ToLower().Contains("system.drawing.bitmap"))
+                            var fileRefParts = dataNode.InnerText.Split(';');
+                            if (fileRefParts.Length < 2 || !fileRefParts[1].ToLower().Contains("system.drawing.bitmap"))
                                 continue;
-                            string filePath = GetResxRefFilePath(projectDirectory, resxFile, resxRs[0]);
+                            string filePath = GetResxRefFilePath(projectDirectory, resxFile, fileRefParts[0]);
                             // A read failure skips only this resource, with the warning below.
-                            restValue = ConvertImageToBase64(filePath);
+                            resxValue = ConvertImageToBase64(filePath);
                         }
                         else
-                            restValue = restValue.Replace("\r\n", "").Replace("\n", "").Replace(" ", "");
+                            resxValue = resxValue.Replace("\r\n", "").Replace("\n", "").Replace(" ", "");
                         //存储PNG
                         string outputFileName = $"{resourceNamespace}.{resxName}.png";
                         // The key is "{namespace}.{name}", the same "{BaseName}.{name}" string the
@@ -183,7 +183,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                         // value goes into a C# string literal as it stands, so it must hold no
                         // quote or line break. Example:
                         // "MySystem.Forms.Dialog.FileManager.pictureBox1.Image".
-                        sb.AppendLine("            {\"" + $"{resourceNamespace}.{resxName}" + $"\",\"{restValue}\"" + "},");
+                        sb.AppendLine("            {\"" + $"{resourceNamespace}.{resxName}" + $"\",\"{resxValue}\"" + "},");
                         result++;
                         Console.WriteLine("[Torlerel.ResxMapGenerator] 已提取: " + outputFileName);
                         log?.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 已提取: " + outputFileName);
@@ -214,18 +214,18 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
         /// Compile: ResXFileRef, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089
         /// Compile: System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089
         /// </summary>
-        /// <param name="mimeType">mimeType</param>
+        /// <param name="typeName">typeName</param>
         /// <returns></returns>
-        private static bool IsImageMimeType(string mimeType)
+        private static bool IsImageType(string typeName)
         {
             // Lowercasing makes the substring checks ignore case.
-            mimeType = mimeType.ToLowerInvariant();
+            typeName = typeName.ToLowerInvariant();
             //Embedded image
-            if (mimeType.Contains("bitmap") ||
-                mimeType.Contains("system.drawing.image,") ||
-                mimeType.Contains("gdiplus") ||
+            if (typeName.Contains("bitmap") ||
+                typeName.Contains("system.drawing.image,") ||
+                typeName.Contains("gdiplus") ||
                 //Referenced image
-                mimeType.Contains("system.resources.resxfileref")
+                typeName.Contains("system.resources.resxfileref")
                 )
                 return true;
             return false;
@@ -236,13 +236,13 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
         /// </summary>
         /// <param name="projectDirectory">项目路径</param>
         /// <param name="resxFilePath">Resx文件完整地址</param>
-        /// <param name="refxPath">Resx文件存储的相对路径</param>
+        /// <param name="resxRefPath">Resx文件存储的相对路径</param>
         /// <returns></returns>
-        private static string GetResxRefFilePath(string projectDirectory, string resxFilePath, string refxPath)
+        private static string GetResxRefFilePath(string projectDirectory, string resxFilePath, string resxRefPath)
         {
             //projectDirectory = f:\MySystem
             //resxFilePath     = f:\MySystem\Forms\Dialog\FileManager.resx
-            //refxPath         = ../../Resources/Copy_6316.bmp
+            //resxRefPath      = ../../Resources/Copy_6316.bmp
             //so?              = FilePath=Forms/Dialog，变成Forms/Dialog/../../Resources/Copy_6316.bmp，
             string FilePath = Path.GetDirectoryName(MyGetRelativePath(projectDirectory, resxFilePath)) ?? "";
             // This is the .resx file's own directory. The reference path is relative to it, not to
@@ -251,10 +251,10 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
             // Separators written on Windows are turned into '/' so Path.Combine still resolves
             // them on other platforms.
             if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                refxPath = refxPath.Replace("\\", "/");
+                resxRefPath = resxRefPath.Replace("\\", "/");
             // GetFullPath collapses the ".." segments. Example: f:\MySystem\Forms\Dialog plus
             // ../../Resources/Copy_6316.bmp gives f:\MySystem\Resources\Copy_6316.bmp.
-            return Path.GetFullPath(Path.Combine(absDirPath, refxPath));
+            return Path.GetFullPath(Path.Combine(absDirPath, resxRefPath));
         }
 
         /// <summary>
