@@ -3,7 +3,6 @@ using Microsoft.Build.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -44,11 +43,11 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                 Log.LogMessage(MessageImportance.High, "----------------[Torlerel.ResxMapGenerator] 开始执行任务----------------");
                 // Characters a C# namespace can't hold become underscores, as in the table's keys,
                 // because the project name is used as a C# namespace in the generated files.
-                ResxMapProcessor.ProcessResourcesFiles(Log!, ProjectDirectory!, ProjectObjDirectory!, ResxMapProcessor.CleanNamespacePart(ProjectName!));
+                ResxMapProcessor.ProcessResourcesFiles(Log, ProjectDirectory!, ProjectObjDirectory!, ResxMapProcessor.CleanNamespacePart(ProjectName!));
                 Log.LogMessage(MessageImportance.High, "----------------[Torlerel.ResxMapGenerator] 任务完成------------------");
                 return true;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 // Any exception that reaches this point fails the task. The error is logged first.
                 Log.LogErrorFromException(ex);
@@ -75,7 +74,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
         {
             try
             {
-                log!.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 开始处理资源文件");
+                log.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 开始处理资源文件");
                 // Path.Combine joins the folder with the platform's separator, and the same applies
                 // to the output file names below.
                 var saveFilePath = Path.Combine(objPath, "TorlerelResxMapGenerator");
@@ -84,18 +83,17 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                     Directory.CreateDirectory(saveFilePath);
 
                 //查找资源文件
-                var searchOption = SearchOption.AllDirectories;
                 log.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 搜索资源目录:" + projectDirectory);
-                var files = Directory.GetFiles(projectDirectory, "*.resx", searchOption);
+                var files = Directory.GetFiles(projectDirectory, "*.resx", SearchOption.AllDirectories);
                 // The search is recursive, so .resx files in subfolders get their own namespaces
                 // from their relative paths.
-                if (files is null || files.Count() == 0)
+                if (files.Length == 0)
                 {
                     log.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 资源目录没有需要处理的资源");
                     return;
                 }
 
-                log.LogMessage(MessageImportance.High, $"[Torlerel.ResxMapGenerator] 资源目录有[{files.Count()}]个资源需要处理");
+                log.LogMessage(MessageImportance.High, $"[Torlerel.ResxMapGenerator] 资源目录有[{files.Length}]个资源需要处理");
                 StringBuilder sb = new();
                 //处理每个文件
                 foreach (var item in files)
@@ -103,7 +101,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                     string resourcenamespace = GetResourceNamespace(projectDirectory, projectName, item);
                     Console.WriteLine("[Torlerel.ResxMapGenerator] 处理Resx文件: " + item);
                     log.LogMessage(MessageImportance.High, "[Torlerel.ResxMapGenerator] 处理Resx文件: " + item);
-                    var n = ProcessResxFile(log!, resourcenamespace, projectDirectory, item, sb);
+                    var n = ProcessResxFile(log, resourcenamespace, projectDirectory, item, sb);
                     Console.WriteLine($"[Torlerel.ResxMapGenerator] 从 {item} 中提取了 {n} 个图像资源");
                     log.LogMessage(MessageImportance.High, $"[Torlerel.ResxMapGenerator] 从 {item} 中提取了 {n} 个图像资源");
                 }
@@ -111,11 +109,11 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                 // early return above writes no files at all.
                 GenerateCsFile(saveFilePath, projectName, sb.ToString());
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 // The exception is logged as a build error and not rethrown, so Execute still
                 // returns true afterwards.
-                log!.LogErrorFromException(ex);
+                log.LogErrorFromException(ex);
             }
         }
 
@@ -141,7 +139,7 @@ namespace Torlerel.ResxMapGenerator.NoDependencies
                 var dataNodes = resourceDocument.SelectNodes("//data");
                 if (dataNodes is null)
                     return 0;
-                foreach (XmlNode data in dataNodes!)
+                foreach (XmlNode data in dataNodes)
                 {
                     var resxName = data.Attributes?["name"]?.Value;
                     if (string.IsNullOrEmpty(resxName))
