@@ -21,8 +21,8 @@ namespace TorlerelSystem.ComponentModel
         /// <summary>
         /// ComponentResourceManager
         /// </summary>
-        /// <param name="t">t</param>
-        public ComponentResourceManager(Type t) : base(t) { resourceSource = t; }
+        /// <param name="resourceSource">resourceSource</param>
+        public ComponentResourceManager(Type resourceSource) : base(resourceSource) { this.resourceSource = resourceSource; }
 
         /// <summary>
         /// The type the manager was made from, if any
